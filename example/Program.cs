@@ -32,16 +32,16 @@ for (string line; (line = Console.ReadLine()) != null;)
     foreach (GrabHand hand in new[] { scene.Left, scene.Right })
     {
         var joint = hand.GetComponent<SpringJoint>();
-        Console.WriteLine($"{hand.name}: {hand.GestureSystem.CurrentGesture}, holds {Name(scene.Items.FirstOrDefault(item => item.GrabbedBy == hand))}, "
+        Console.WriteLine($"{hand.name}: {hand.GestureSystem.CurrentGesture}, holds {Find(item => item.GrabbedBy == hand)}, "
             + $"gestures {OnOff(hand.GestureSystem.enabled)}, locked {OnOff(hand.GetComponent<LockOnHand>().IsLocked)}, "
             + $"grappled {OnOff(hand.GetComponent<GrappleHand>().IsGrappled)}, spring {joint.spring}/{joint.damper}, "
             + $"collider {OnOff(hand.GetComponent<Collider>().enabled)}");
     }
     Console.WriteLine($"player: {(scene.Root.GetComponent<PlayerMovement>().IsSwinging ? "swinging" : "walking")}, "
-        + $"left pocket {Name(scene.Items.FirstOrDefault(item => item.transform.parent == scene.LeftPocket))}, "
-        + $"right pocket {Name(scene.Items.FirstOrDefault(item => item.transform.parent == scene.RightPocket))}, "
-        + $"pelvis yaw {scene.Pelvis.rotation.eulerAngles.y:0}, lit {Name(scene.Items.FirstOrDefault(item => item.GetComponent<Light>().enabled))}");
+        + $"left pocket {Find(item => item.transform.parent == scene.LeftPocket)}, "
+        + $"right pocket {Find(item => item.transform.parent == scene.RightPocket)}, "
+        + $"pelvis yaw {scene.Pelvis.rotation.eulerAngles.y:0}, lit {Find(item => item.GetComponent<Light>().enabled)}");
 }
 
-static string Name(Component component) => component == null ? "nothing" : component.name;
+string Find(Func<Grabbable, bool> test) => scene.Items.FirstOrDefault(test)?.name ?? "nothing";
 static string OnOff(bool on) => on ? "on" : "off";

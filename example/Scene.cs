@@ -20,7 +20,6 @@ public class Scene
     public GrappleRelative Anchor;
     public Light Light;
     public Image Badge, Trim;
-    private readonly int _playerLayer = LayerMask.NameToLayer("Player");
 
     public Scene(ulong clientId = 0)
     {
@@ -56,6 +55,7 @@ public class Scene
     private void BuildPlayer(ulong clientId)
     {
         GameObject root = Make("player", null, Vector3.zero);
+        root.layer = LayerMask.NameToLayer("Player");
         Root = root.transform;
         root.AddComponent<NetworkObject>().SpawnAsPlayerObject(clientId);
         root.AddComponent<CharacterController>().radius = 0.4f;
@@ -120,7 +120,7 @@ public class Scene
         Box = Item<PhysicsGrabbable>("box", new Vector3(0f, 0.8f, 2f));
         Ball = Item<PhysicsGrabbable>("ball", new Vector3(1.5f, 0.8f, 1.5f));
         Lever = Item<Grabbable>("lever", new Vector3(-1.5f, 0.8f, 1.5f));
-        GameObject anchor = Make("anchor", null, new Vector3(0f, 6f, 4f), 0);
+        GameObject anchor = Make("anchor", null, new Vector3(0f, 6f, 4f));
         anchor.AddComponent<SphereCollider>().radius = 0.5f;
         anchor.AddComponent<NetworkObject>();
         Anchor = anchor.AddComponent<GrappleRelative>();
@@ -131,7 +131,7 @@ public class Scene
     /// </summary>
     private static T Item<T>(string name, Vector3 position) where T : Grabbable
     {
-        GameObject item = Make(name, null, position, 0);
+        GameObject item = Make(name, null, position);
         item.AddComponent<SphereCollider>().radius = 0.2f;
         item.AddComponent<NetworkObject>();
         Light light = item.AddComponent<Light>();
@@ -144,13 +144,14 @@ public class Scene
             "FingerRotations", new[] { Quaternion.Euler(0f, 0f, 30f), Quaternion.Euler(60f, 0f, 0f) });
     }
 
-    private InputActionReference Input(string name) => InputActionReference.Create(Inputs[name] = new InputAction(name));
+    private InputActionReference Input(string name) => InputActionReference.Create(Inputs[name] = new InputAction());
 
-    private GameObject Make(string name, Transform parent, Vector3 localPosition) => Make(name, parent, localPosition, _playerLayer);
-
-    private static GameObject Make(string name, Transform parent, Vector3 localPosition, int layer)
+    /// <summary>
+    /// A child takes its parent's layer.
+    /// </summary>
+    private static GameObject Make(string name, Transform parent, Vector3 localPosition)
     {
-        var made = new GameObject(name) { layer = layer };
+        var made = new GameObject(name) { layer = parent == null ? 0 : parent.gameObject.layer };
         made.transform.SetParent(parent);
         made.transform.localPosition = localPosition;
         return made;

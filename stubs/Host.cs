@@ -10,7 +10,6 @@ namespace UnityEngine;
 public static class Host
 {
     private const BindingFlags Declared = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
-    private static readonly Dictionary<(Type, string), MethodInfo> _messages = new Dictionary<(Type, string), MethodInfo>();
     private static List<Behaviour> _loading;
 
     // Runs build, then Awake and OnEnable for what it added, so that Awake sees the fields that
@@ -84,13 +83,10 @@ public static class Host
     // Message methods are private, so they are looked up by name on each class up the chain.
     private static void Call(Behaviour behaviour, string message)
     {
-        if (!_messages.TryGetValue((behaviour.GetType(), message), out MethodInfo method))
+        MethodInfo method = null;
+        for (Type type = behaviour.GetType(); method == null && type != typeof(Behaviour); type = type.BaseType)
         {
-            for (Type type = behaviour.GetType(); method == null && type != typeof(Behaviour); type = type.BaseType)
-            {
-                method = type.GetMethod(message, Declared, Type.EmptyTypes);
-            }
-            _messages[(behaviour.GetType(), message)] = method;
+            method = type.GetMethod(message, Declared, Type.EmptyTypes);
         }
         method?.Invoke(behaviour, BindingFlags.DoNotWrapExceptions, null, null, null);
     }

@@ -7,15 +7,9 @@ public class InputAction
 {
     public struct CallbackContext { }
 
-    public string name { get; }
     public bool enabled { get; private set; }
     public event Action<CallbackContext> performed;
     public event Action<CallbackContext> canceled;
-
-    public InputAction(string name = null)
-    {
-        this.name = name;
-    }
 
     public void Enable() => enabled = true;
     public void Disable() => enabled = false;

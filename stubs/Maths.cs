@@ -60,8 +60,6 @@ public struct Quaternion
     // Turns about Z, then X, then Y, in degrees.
     public static Quaternion Euler(float x, float y, float z) => N.Quaternion.CreateFromYawPitchRoll(y * Degree, x * Degree, z * Degree);
 
-    public static Quaternion Euler(Vector3 euler) => Euler(euler.x, euler.y, euler.z);
-
     // The angles that Euler turns by, each in [0, 360).
     public Vector3 eulerAngles
     {

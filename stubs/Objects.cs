@@ -28,18 +28,16 @@ public class Object
     public static bool operator ==(Object a, Object b) => a is null || a.destroyed ? b is null || b.destroyed : ReferenceEquals(a, b);
     public static bool operator !=(Object a, Object b) => !(a == b);
 
+    // Destroys a GameObject with all that is below it.
     public static void Destroy(Object target)
     {
-        var made = target as GameObject;
-        Component[] gone = made is null ? new[] { (Component)target } : made.transform.GetComponentsInChildren<Component>();
-        foreach (Component component in gone)
+        var made = (GameObject)target;
+        foreach (Component component in made.transform.GetComponentsInChildren<Component>())
         {
-            component.destroyed = true;
-            component.gameObject.destroyed |= made is not null;
+            component.destroyed = component.gameObject.destroyed = true;
             if (component is Behaviour behaviour) Host.Refresh(behaviour);
         }
-        if (made is null) gone[0].gameObject.components.Remove(gone[0]);
-        else made.transform.parent?.children.Remove(made.transform);
+        made.transform.parent?.children.Remove(made.transform);
     }
 }
 
@@ -173,5 +171,5 @@ public class Transform : Component
     public void LookAt(Vector3 worldPoint, Vector3 worldUp) => rotation = Quaternion.LookRotation(worldPoint - position, worldUp);
 
     // Turns in local space.
-    public void Rotate(Vector3 eulers) => localRotation *= Quaternion.Euler(eulers);
+    public void Rotate(Vector3 eulers) => localRotation *= Quaternion.Euler(eulers.x, eulers.y, eulers.z);
 }
