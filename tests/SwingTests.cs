@@ -67,22 +67,27 @@ public class SwingTests : SceneTests
         GameObject crate = Target(new Vector3(3f, 0.8f, 0.5f)), wall = Target(new Vector3(-3f, 0.8f, 0.5f));
         crate.AddComponent<Unity.Netcode.NetworkObject>();
         Press("switch");
-        _scene.Aim(crate.transform.position);
-        Vector3 onCrate = crate.transform.position - _scene.Camera.transform.forward * 0.5f;
-        Press("grab left");
-        _scene.Frames(1);
-        crate.transform.position += Vector3.up;
+        Vector3 onCrate = LatchAndMove(crate);
         _scene.Frames(1);
         Assert.True(_scene.Left.transform.position == onCrate + Vector3.up);
         Release("grab left");
-        _scene.Aim(wall.transform.position);
-        Vector3 onWall = wall.transform.position - _scene.Camera.transform.forward * 0.5f;
-        Press("grab left");
-        _scene.Frames(1);
-        wall.transform.position += Vector3.up;
+        Vector3 onWall = LatchAndMove(wall);
         _scene.Aim(crate.transform.position);
         _scene.Frames(2);
         Assert.True(_scene.Left.transform.position == onWall);
+    }
+
+    /// <summary>
+    /// Grapples the middle of the target, then moves the target up; returns the point hit.
+    /// </summary>
+    private Vector3 LatchAndMove(GameObject target)
+    {
+        _scene.Aim(target.transform.position);
+        Vector3 hit = target.transform.position - _scene.Camera.transform.forward * 0.5f;
+        Press("grab left");
+        _scene.Frames(1);
+        target.transform.position += Vector3.up;
+        return hit;
     }
 
     [Fact]
