@@ -41,6 +41,6 @@ public class Light : Behaviour
 public class Camera : Behaviour
 {
     // The first enabled camera.
-    public static Camera main => GameObject.all.Where(made => !made.destroyed)
-        .Select(made => made.GetComponent<Camera>()).FirstOrDefault(camera => camera != null && camera.enabled);
+    public static Camera main => GameObject.live.Select(made => made.GetComponent<Camera>())
+        .FirstOrDefault(camera => camera != null && camera.enabled);
 }

@@ -26,8 +26,7 @@ public static class Host
     // One frame: Start for each behaviour that has not started, then FixedUpdate, then Update.
     public static void Frame()
     {
-        List<Behaviour> behaviours = GameObject.all.Where(made => !made.destroyed)
-            .SelectMany(made => made.components).OfType<Behaviour>().ToList();
+        List<Behaviour> behaviours = GameObject.live.SelectMany(made => made.components).OfType<Behaviour>().ToList();
         foreach (Behaviour behaviour in behaviours.Where(behaviour => behaviour.live && !behaviour.started))
         {
             behaviour.started = true;

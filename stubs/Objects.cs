@@ -44,6 +44,7 @@ public class Object
 public class GameObject : Object
 {
     internal static readonly List<GameObject> all = new List<GameObject>();
+    internal static IEnumerable<GameObject> live => all.Where(made => !made.destroyed);
     internal readonly List<Component> components = new List<Component>();
     public int layer { get; set; }
     public Transform transform { get; }

@@ -67,7 +67,7 @@ public static class Physics
     public static bool GetIgnoreCollision(Collider collider1, Collider collider2) =>
         _ignored.Contains((collider1, collider2)) || _ignored.Contains((collider2, collider1));
 
-    private static IEnumerable<Collider> Colliders(int layerMask) => GameObject.all
-        .Where(made => !made.destroyed && (layerMask & 1 << made.layer) != 0)
+    private static IEnumerable<Collider> Colliders(int layerMask) => GameObject.live
+        .Where(made => (layerMask & 1 << made.layer) != 0)
         .SelectMany(made => made.components).OfType<Collider>().Where(collider => collider.enabled);
 }
