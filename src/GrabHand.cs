@@ -138,6 +138,7 @@ public class GrabHand : NetworkBehaviour, IBindable {
 		if (grabbedItem.GrabbedBy != null) {
 			grabbedItem.OnDrop(false);
 			grabbedItem.GrabbedBy._grabbedItem = null;
+			grabbedItem.GrabbedBy._grabVerified = true;
 			grabbedItem.GrabbedBy._lockOn.UnlockLocal();
 			grabbedItem.GrabbedBy.GestureSystem.enabled = true;
 			grabbedItem.GrabbedBy.GestureSystem.CurrentGesture = GestureTarget.Gesture.Default;
@@ -165,7 +166,7 @@ public class GrabHand : NetworkBehaviour, IBindable {
 		} else { // IK
 			// The lock-on takes the hand's pose relative to the item, the inverse of the item's
 			// grab pose relative to the hand.
-			_lockOn.ObjectLockedLocal(inHand.transform, -inHand.GrabAnchor, Quaternion.Inverse(inHand.GrabRotation));
+			_lockOn.ObjectLockedLocal(inHand.transform, Quaternion.Inverse(inHand.GrabRotation) * -inHand.GrabAnchor, Quaternion.Inverse(inHand.GrabRotation));
 			GestureSystem.enabled = false;
 		}
 		_fingers.ForceRotation(inHand.FingerRotations);
@@ -178,6 +179,7 @@ public class GrabHand : NetworkBehaviour, IBindable {
 				item.gameObject.layer = 0;
 			}
 			_grabbedItem.OnDrop(_grabVerified);
+			_grabVerified = true;
 			// Only physics items were parented to the hand.
 			if (_grabbedItem is PhysicsGrabbable) _grabbedItem.transform.SetParent(null);
 			_grabbedItem.GrabbedBy = null;
@@ -212,6 +214,8 @@ public class GrabHand : NetworkBehaviour, IBindable {
 					if (_grabbedItem is PhysicsGrabbable) _grabbedItem.transform.SetParent(null);
 					_grabbedItem.GrabbedBy = null;
 					_grabbedItem = null;
+					_grabVerified = true;
+					_fingers.ResetForceRotation();
 				} else {
 					transform.SetPositionAndRotation(
 						_grabbedItem.transform.TransformPoint(_grabbedItem.GrabAnchor),

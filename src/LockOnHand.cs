@@ -107,7 +107,11 @@ public class LockOnHand : DesyncNetworkTransform
         IsLocked = false;
         foreach (Collider collider in _ignoring)
         {
-            Physics.IgnoreCollision(_lockOnCollider, collider, false);
+            // A collider destroyed while locked has nothing to restore.
+            if (collider != null)
+            {
+                Physics.IgnoreCollision(_lockOnCollider, collider, false);
+            }
         }
         // The list is emptied so a second unlock restores nothing twice.
         _ignoring = Array.Empty<Collider>();

@@ -26,13 +26,11 @@ public struct Vector3
     public static Vector3 operator -(Vector3 a, Vector3 b) => a + -b;
     public static Vector3 operator -(Vector3 a) => new Vector3(-a.x, -a.y, -a.z);
     public static Vector3 operator *(Vector3 a, float d) => new Vector3(a.x * d, a.y * d, a.z * d);
-    public static Vector3 operator *(float d, Vector3 a) => a * d;
     // As in Unity, vectors less than 1e-5 apart are equal.
     public static bool operator ==(Vector3 a, Vector3 b) => N.Vector3.DistanceSquared(a, b) < 9.99999944E-11f;
     public static bool operator !=(Vector3 a, Vector3 b) => !(a == b);
     public static implicit operator N.Vector3(Vector3 v) => new N.Vector3(v.x, v.y, v.z);
     public static implicit operator Vector3(N.Vector3 v) => new Vector3(v.X, v.Y, v.Z);
-    public override string ToString() => $"({x:0.00}, {y:0.00}, {z:0.00})";
 }
 
 public struct Quaternion

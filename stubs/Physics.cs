@@ -59,6 +59,8 @@ public static class Physics
 
     public static void IgnoreCollision(Collider collider1, Collider collider2, bool ignore = true)
     {
+        // Unity throws for a destroyed collider.
+        if (collider1 == null || collider2 == null) throw new ArgumentNullException();
         _ignored.Remove((collider2, collider1));
         if (ignore) _ignored.Add((collider1, collider2));
         else _ignored.Remove((collider1, collider2));

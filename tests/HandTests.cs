@@ -22,10 +22,11 @@ public class HandTests : SceneTests
     [Fact]
     public void GrabbingALockOnItemLocksTheHandToIt()
     {
+        Host.Set(_scene.Lever, "GrabRotation", Quaternion.Euler(0f, 90f, 0f));
         Grab(_scene.Lever);
         Assert.True(_scene.Left.GetComponent<LockOnHand>().IsLocked);
         Assert.False(_scene.Left.GestureSystem.enabled);
-        Assert.True(_scene.Left.transform.position == _scene.Lever.transform.TransformPoint(-_scene.Lever.GrabAnchor));
+        Assert.True(_scene.Lever.transform.position == _scene.Left.transform.TransformPoint(_scene.Lever.GrabAnchor));
     }
 
     [Fact]

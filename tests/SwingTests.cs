@@ -32,6 +32,7 @@ public class SwingTests : SceneTests
         Press("switch");
         Assert.Null(_scene.Lever.GrabbedBy);
         Assert.False(_lockOn.IsLocked);
+        Assert.Equal(Quaternion.identity, _scene.Left.GetComponentsInChildren<Transform>()[1].localRotation);
     }
 
     [Fact]
@@ -91,13 +92,15 @@ public class SwingTests : SceneTests
     }
 
     [Fact]
-    public void ALockOnWhoseTargetIsDestroyedFreezesTheHand()
+    public void ALockOnWhoseTargetIsDestroyedFreezesTheHandUntilUnlocked()
     {
         Grab(_scene.Lever);
         Vector3 held = _scene.Left.transform.position;
         Object.Destroy(_scene.Lever.gameObject);
         _scene.Frames(2);
         Assert.True(_lockOn.IsLocked && _scene.Left.transform.position == held);
+        Press("switch");
+        Assert.True(_scene.Left.GetComponent<HandReturn>().enabled);
     }
 
     [Fact]
