@@ -1,13 +1,9 @@
-using System.Linq;
 using UnityEngine;
 using Xunit;
 using static GestureTarget.Gesture;
 
 public class HandTests : SceneTests
 {
-    private static Quaternion[] Fingers(GrabHand hand) =>
-        hand.GetComponentsInChildren<Transform>().Skip(1).Take(2).Select(finger => finger.localRotation).ToArray();
-
     [Fact]
     public void GrabbingAPhysicsItemHoldsItInTheHand()
     {

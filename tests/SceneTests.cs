@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -7,6 +8,9 @@ using Xunit;
 public abstract class SceneTests
 {
     protected readonly Scene _scene = new Scene();
+
+    protected static Quaternion[] Fingers(GrabHand hand) =>
+        hand.GetComponentsInChildren<Transform>().Skip(1).Take(2).Select(finger => finger.localRotation).ToArray();
 
     protected void Press(string input) => _scene.Inputs[input].Press();
     protected void Release(string input) => _scene.Inputs[input].Release();

@@ -32,7 +32,7 @@ public class SwingTests : SceneTests
         Press("switch");
         Assert.Null(_scene.Lever.GrabbedBy);
         Assert.False(_lockOn.IsLocked);
-        Assert.Equal(Quaternion.identity, _scene.Left.GetComponentsInChildren<Transform>()[1].localRotation);
+        Assert.All(Fingers(_scene.Left), finger => Assert.Equal(Quaternion.identity, finger));
     }
 
     [Fact]
