@@ -71,30 +71,30 @@ public class GrappleHand : NetworkBehaviour
         if (_isGrappling)
         {
             if (Physics.Raycast(Camera.main.transform.position, 
-                Camera.main.transform.forward, out RaycastHit cast, _grappleLength, ~LayerMask.GetMask("Player")) || Physics.SphereCast(Camera.main.transform.position, _grappleRadius,
-                Camera.main.transform.forward, out cast, _grappleLength, ~LayerMask.GetMask("Player")))
+                Camera.main.transform.forward, out RaycastHit hit, _grappleLength, ~LayerMask.GetMask("Player")) || Physics.SphereCast(Camera.main.transform.position, _grappleRadius,
+                Camera.main.transform.forward, out hit, _grappleLength, ~LayerMask.GetMask("Player")))
             {
                 // A GrappleRelative is checked before a NetworkObject. The hit point and the
                 // into-surface facing (-normal) are sent in the target's local space, so the hand
                 // moves with the target.
-                NetworkBehaviour relativeObject = cast.transform.GetComponentInParent<GrappleRelative>();
+                NetworkBehaviour relativeObject = hit.transform.GetComponentInParent<GrappleRelative>();
                 if (relativeObject != null)
                 {
-                    _lockOn.ObjectLockedRPC(relativeObject, relativeObject.transform.InverseTransformPoint(cast.point),
-                        Quaternion.LookRotation(relativeObject.transform.InverseTransformDirection(-cast.normal), Vector3.up));
+                    _lockOn.ObjectLockedRPC(relativeObject, relativeObject.transform.InverseTransformPoint(hit.point),
+                        Quaternion.LookRotation(relativeObject.transform.InverseTransformDirection(-hit.normal), Vector3.up));
                 }
                 else
                 {
-                    NetworkObject networkedObject = cast.transform.GetComponentInParent<NetworkObject>();
+                    NetworkObject networkedObject = hit.transform.GetComponentInParent<NetworkObject>();
                     if (networkedObject != null)
                     {
-                        _lockOn.ObjectLockedRPC(networkedObject, networkedObject.transform.InverseTransformPoint(cast.point),
-                            Quaternion.LookRotation(networkedObject.transform.InverseTransformDirection(-cast.normal), Vector3.up));
+                        _lockOn.ObjectLockedRPC(networkedObject, networkedObject.transform.InverseTransformPoint(hit.point),
+                            Quaternion.LookRotation(networkedObject.transform.InverseTransformDirection(-hit.normal), Vector3.up));
                     }
                     else
                     {
                         // No networked target, so the point and rotation are sent in world space.
-                        _lockOn.ObjectLockedRPC(cast.point, Quaternion.LookRotation(-cast.normal));
+                        _lockOn.ObjectLockedRPC(hit.point, Quaternion.LookRotation(-hit.normal));
                     }
                 }
                 // Cleared here so each Grapple call latches at most once.

@@ -28,7 +28,7 @@ public class HandReturn : MonoBehaviour
         if (_handCollider.enabled)
         {
             _handCollider.enabled = Physics.Raycast(transform.position, _componentSet.transform.position - transform.position,
-                out RaycastHit cast, _detectionMax) && cast.transform.gameObject.layer == LayerMask.NameToLayer("Player");
+                out RaycastHit hit, _detectionMax) && hit.transform.gameObject.layer == LayerMask.NameToLayer("Player");
         }
         else
         {
