@@ -69,8 +69,8 @@ public class GrabHand : NetworkBehaviour, IBindable {
 			// moved onto that layer, never block the aim.
 			if (Physics.Raycast(Camera.main.transform.position, Camera.main.transform.forward, out var hit, _grabRange, ~LayerMask.GetMask("Player"))) {
 				if (hit.collider.GetComponentInParent<Grabbable>() is { } newItem && newItem.CanBeGrabbed) {
-					foreach (var item in newItem.GetComponentsInChildren<Transform>(true)) {
-						item.gameObject.layer = LayerMask.NameToLayer("Player");
+					foreach (var part in newItem.GetComponentsInChildren<Transform>(true)) {
+						part.gameObject.layer = LayerMask.NameToLayer("Player");
 					}
 					_grabbedItem = newItem;
 					// Until the server echoes the grab back, use and pocket input are ignored and
@@ -149,8 +149,8 @@ public class GrabHand : NetworkBehaviour, IBindable {
 		grabbedItem.GrabbedBy = this;
 		grabbedItem.OnGrabLocal();
 		grabbedItem.OnGrab();
-		foreach (var item in grabbedItem.GetComponentsInChildren<Transform>(true)) {
-			item.gameObject.layer = LayerMask.NameToLayer("OtherPlayer");
+		foreach (var part in grabbedItem.GetComponentsInChildren<Transform>(true)) {
+			part.gameObject.layer = LayerMask.NameToLayer("OtherPlayer");
 		}
 		ShowInHand(grabbedItem);
 	}
@@ -175,8 +175,8 @@ public class GrabHand : NetworkBehaviour, IBindable {
 	[Rpc(SendTo.Everyone)]
 	private void SyncDropRPC() {
 		if (_grabbedItem != null) {
-			foreach (var item in _grabbedItem.GetComponentsInChildren<Transform>(true)) {
-				item.gameObject.layer = 0;
+			foreach (var part in _grabbedItem.GetComponentsInChildren<Transform>(true)) {
+				part.gameObject.layer = 0;
 			}
 			_grabbedItem.OnDrop(_grabVerified);
 			_grabVerified = true;
@@ -207,8 +207,8 @@ public class GrabHand : NetworkBehaviour, IBindable {
 				// Non-physics items are always dropped when swinging starts. Physics items are
 				// pocketed if possible, with the flag set to true.
 				if (_grabbedItem is not PhysicsGrabbable grabbed || !_componentSet.ItemSystem.TryPocketItem(IsLeft, grabbed, true)) {
-					foreach (var item in _grabbedItem.GetComponentsInChildren<Transform>(true)) {
-						item.gameObject.layer = 0;
+					foreach (var part in _grabbedItem.GetComponentsInChildren<Transform>(true)) {
+						part.gameObject.layer = 0;
 					}
 					_grabbedItem.OnDrop(_grabVerified);
 					if (_grabbedItem is PhysicsGrabbable) _grabbedItem.transform.SetParent(null);
