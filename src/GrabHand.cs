@@ -202,7 +202,7 @@ public class GrabHand : NetworkBehaviour, IBindable {
 	}
 
 	private void OnSwitchMovement() {
-		if (_componentSet.Movement.IsSwinging) { // Was swinging
+		if (_componentSet.Movement.IsSwinging) { // Started swinging
 			if (_grabbedItem != null) {
 				// Non-physics items are always dropped when swinging starts. Physics items are
 				// pocketed if possible, with the flag set to true.
@@ -222,7 +222,7 @@ public class GrabHand : NetworkBehaviour, IBindable {
 						_grabbedItem.transform.rotation * _grabbedItem.GrabRotation);
 				}
 			}
-		} else { // Wasn't swinging
+		} else { // Stopped swinging
 			_lockOn.UnlockLocal();
 			GestureSystem.enabled = true;
 			GestureSystem.CurrentGesture = GestureTarget.Gesture.Default;

@@ -2,7 +2,7 @@ using UnityEngine;
 
 /// <summary>
 /// Because the character controller acts like the player is inside of the child to relative objects, fix it sloppily
-/// by forcing it to check moving moving objects for collision against the player (all props to Unity for this one).
+/// by forcing it to check moving objects for collision against the player (all props to Unity for this one).
 /// </summary>
 [RequireComponent(typeof(CharacterController))]
 [RequireComponent(typeof(PlayerMovement))]
